@@ -1,0 +1,14 @@
+using System.Web;
+
+namespace del.icio.us.api{
+	/// <summary>
+	/// Empty placeholder type with only a default constructor.
+	/// </summary>
+	public class ApiPost
+	{
+	
+		public ApiPost(){
+			
+		}
+	}
+}
