@@ -27,11 +27,6 @@ namespace del.icio.us.Tests
 	/// </summary>
 	public class SiteTests : IClassFixture<SiteFixture>
 	{
-		public SiteTests(SiteFixture site)
-		{
-		}
-
-
 		private static string show(Hashtable h)
 		{
 			return String.Join(",", h.Keys.Cast<string>().OrderBy(k => k, StringComparer.Ordinal).Select(k => k + "=" + h[k]));
