@@ -84,7 +84,10 @@ namespace del.icio.us
 				// the output of the page and return it.
 				//
 				if (response.StatusCode != HttpStatusCode.OK)
+				{
+					response.Close ();
 					throw new WebException ("Error while contacting del.icio.us");
+				}
 
 
 			}
@@ -94,7 +97,9 @@ namespace del.icio.us
 			//
 			// Return Response XML to user.
 			//
-			return new StreamReader (response.GetResponseStream ()).ReadToEnd ();
+			using (response)
+			using (StreamReader reader = new StreamReader (response.GetResponseStream ()))
+				return reader.ReadToEnd ();
 		}
 		
 		/// <summary>
