@@ -265,7 +265,8 @@ namespace del.icio.us
 				if (_username != String.Empty)
 					filename = _username;
 
-				doc.Load(new FileStream(filename + "rss.xml",FileMode.Open,FileAccess.Read));
+				using (FileStream stream = new FileStream(filename + "rss.xml",FileMode.Open,FileAccess.Read))
+					doc.Load(stream);
 				return doc;
 			}
 			else
