@@ -136,7 +136,7 @@ namespace del.icio.us
 			string url                  = _apiRoot + "posts/dates?"; 
 
 			if (tag != string.Empty)
-				url = url + "&tag=" + tag;
+				url = url + "&tag=" + Uri.EscapeDataString(tag);
 
 			XmlDocument doc             = new XmlDocument();
 			XmlNodeList nList;
