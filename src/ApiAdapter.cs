@@ -17,7 +17,7 @@ namespace del.icio.us
 		/// <summary>
 		/// Every request URL in this class starts with this root.
 		/// </summary>
-		string _apiRoot  = "http://del.icio.us/api/";
+		string _apiRoot  = "https://del.icio.us/api/";
 
 		#endregion
 

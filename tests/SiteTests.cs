@@ -4,20 +4,25 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
 using DeliciousSite;
 using Xunit;
 
 namespace del.icio.us.Tests
 {
 	/// <summary>
-	/// Starts the stand-in site on a free loopback port and points the library at it as its proxy.
+	/// Starts the stand-in site on a free loopback port and points the library at it as its proxy,
+	/// trusting the stand-in's own certificate for the https API.
 	/// </summary>
 	public class SiteFixture
 	{
 		public SiteFixture()
 		{
-			int port = new Site(Path.Combine(AppContext.BaseDirectory, "testsite.xml")).Start(0);
+			Site site = new Site(Path.Combine(AppContext.BaseDirectory, "testsite.xml"));
+			int port = site.Start(0);
 			WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
+			ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) =>
+				errors == SslPolicyErrors.None || certificate.GetCertHashString() == site.Certificate.GetCertHashString();
 		}
 	}
 

@@ -1,12 +1,17 @@
 // Stand-in for the del.icio.us site, which can't be reached here: not the real service.
 // It answers the RSS feed and API requests that the library sends, worked out from a store
-// of bookmarks loaded from an XML file, on 127.0.0.1 only.
+// of bookmarks loaded from an XML file, on 127.0.0.1 only. The API is served over https only,
+// through a proxy CONNECT tunnel and with a self-signed certificate made at start.
 using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Authentication;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Xml;
@@ -29,6 +34,7 @@ namespace DeliciousSite
 
 		XElement _store;
 		TcpListener _listener;
+		X509Certificate2 _certificate;
 
 		#endregion
 
@@ -45,9 +51,13 @@ namespace DeliciousSite
 			}
 
 			string dataFile = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "site.xml");
-			int port = new Site(dataFile).Start(int.Parse(args[0]));
+			Site site = new Site(dataFile);
+			int port = site.Start(int.Parse(args[0]));
+			string pemFile = Path.Combine(Path.GetTempPath(), "del.icio.us-stand-in.pem");
 
-			Console.WriteLine("del.icio.us stand-in listening on http://127.0.0.1:" + port + "/ with " + dataFile);
+			File.WriteAllText(pemFile, site.Certificate.ExportCertificatePem());
+			Console.WriteLine("del.icio.us stand-in listening on http://127.0.0.1:" + port + "/ with " + dataFile
+				+ "; its certificate is in " + pemFile);
 			Thread.Sleep(Timeout.Infinite);
 			return 0;
 		}
@@ -60,6 +70,24 @@ namespace DeliciousSite
 		public Site(string dataFile)
 		{
 			_store = XElement.Load(dataFile);
+
+			CertificateRequest request = new CertificateRequest("CN=del.icio.us", RSA.Create(2048), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+			SubjectAlternativeNameBuilder names = new SubjectAlternativeNameBuilder();
+			names.AddDnsName("del.icio.us");
+			request.CertificateExtensions.Add(names.Build());
+			_certificate = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
+		}
+
+
+		/// <summary>
+		/// Gets the self-signed certificate that the stand-in serves https with.
+		/// </summary>
+		public X509Certificate2 Certificate
+		{
+			get
+			{
+				return _certificate;
+			}
 		}
 
 
@@ -86,35 +114,53 @@ namespace DeliciousSite
 			while (true)
 			{
 				TcpClient client = _listener.AcceptTcpClient();
-				ThreadPool.QueueUserWorkItem(delegate { serve(client); });
+				ThreadPool.QueueUserWorkItem(delegate
+				{
+					// A client that drops the connection or refuses the certificate ends only its own request.
+					try
+					{
+						serve(client);
+					}
+					catch (Exception e) when (e is IOException || e is AuthenticationException)
+					{
+					}
+				});
 			}
 		}
 
 
 		/// <summary>
-		/// Reads one request (a request line and headers) and writes its answer.
+		/// Reads one request (a request line and headers) and writes its answer. An https request
+		/// comes as a CONNECT to del.icio.us:443, then TLS, then the request itself.
 		/// </summary>
 		private void serve(TcpClient client)
 		{
 			using (client)
 			{
-				NetworkStream stream = client.GetStream();
-				StreamReader reader = new StreamReader(stream, Encoding.ASCII);
-				string[] requestLine = (reader.ReadLine() ?? String.Empty).Split(' ');
-				string authorization = String.Empty;
-				string line;
+				Stream stream = client.GetStream();
+				string authorization;
+				string[] requestLine = readRequest(stream, out authorization);
+				string root = "http://del.icio.us/";
 
-				while (!String.IsNullOrEmpty(line = reader.ReadLine()))
-					if (line.StartsWith("Authorization:", StringComparison.OrdinalIgnoreCase))
-						authorization = line.Substring("Authorization:".Length).Trim();
+				if (requestLine[0] == "CONNECT" && requestLine.Length == 3 && requestLine[1] == "del.icio.us:443")
+				{
+					byte[] established = Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n");
+					stream.Write(established, 0, established.Length);
+
+					SslStream tls = new SslStream(stream);
+					tls.AuthenticateAsServer(_certificate);
+					stream = tls;
+					requestLine = readRequest(stream, out authorization);
+					root = "https://del.icio.us/";
+				}
 
 				// The target is absolute ("http://del.icio.us/rss/joe/") when sent through a
 				// proxy, else a path.
 				int status = 404;
 				string body = "not found";
 
-				if (requestLine.Length == 3)
-					body = answer(new Uri(new Uri("http://del.icio.us/"), requestLine[1]), authorization, out status);
+				if (requestLine.Length == 3 && requestLine[0] != "CONNECT")
+					body = answer(new Uri(new Uri(root), requestLine[1]), authorization, out status);
 
 				byte[] content = Encoding.UTF8.GetBytes(body);
 				string head = "HTTP/1.1 " + status + " " + (HttpStatusCode)status + "\r\n"
@@ -131,6 +177,25 @@ namespace DeliciousSite
 
 
 		/// <summary>
+		/// Reads a request line and headers, and returns the request line's parts.
+		/// </summary>
+		private static string[] readRequest(Stream stream, out string authorization)
+		{
+			StreamReader reader = new StreamReader(stream, Encoding.ASCII);
+			string[] requestLine = (reader.ReadLine() ?? String.Empty).Split(' ');
+			string line;
+
+			authorization = String.Empty;
+
+			while (!String.IsNullOrEmpty(line = reader.ReadLine()))
+				if (line.StartsWith("Authorization:", StringComparison.OrdinalIgnoreCase))
+					authorization = line.Substring("Authorization:".Length).Trim();
+
+			return requestLine;
+		}
+
+
+		/// <summary>
 		/// Works out the answer to a request from the store.
 		/// </summary>
 		private string answer(Uri uri, string authorization, out int status)
@@ -143,7 +208,7 @@ namespace DeliciousSite
 			if (path.Length > 0 && path[0] == "rss")
 				return feed(path.Skip(1).ToArray());
 
-			if (path.Length > 0 && path[0] == "api")
+			if (path.Length > 0 && path[0] == "api" && uri.Scheme == Uri.UriSchemeHttps)
 			{
 				XElement user = authenticate(authorization);
 
